@@ -79,15 +79,17 @@ public class ConfirmController : Singleton<ConfirmController>
     }
     public void DoConfirm()
     {
-        // The callback runs before the reset, so a callback that opens a new pop-up has its
-        // callbacks wiped straight after.
-        if (confirmCallback != null) confirmCallback();
+        // The reset comes before the callback, so a callback that opens a new pop-up keeps that
+        // pop-up's callbacks.
+        System.Action callback = confirmCallback;
         ResetCallback();
+        if (callback != null) callback();
     }
     public void DoCancel()
     {
-        if(cancelCallback != null) cancelCallback();
+        System.Action callback = cancelCallback;
         ResetCallback();
+        if(callback != null) callback();
     }
     /// <summary>
     /// Sets the first two buttons only, and skips whichever of them the array does not hold.

@@ -58,8 +58,8 @@ public class Controller : Singleton<Controller>
         while (isForwardKeyPress)
         {
             yield return new WaitForSeconds(1.4f);
-            // The checks come after the wait, so releasing W only ends the loop at the next
-            // 1.4-second tick.
+            // W is checked again after the wait, so no sound plays once it is released.
+            if (!isForwardKeyPress) yield break;
             if (isBackwardKeyPress) yield break;
             if (!Singleton<GameController>.Instance.IsPlaying()) yield break;
             Singleton<GameController>.Instance.PlaySoundEffect("CarAcc");

@@ -74,7 +74,6 @@ public class GameController : Singleton<GameController>
     float sfxVolume = 0.3f;
 
     System.Action saveCallback;
-    System.Action processCallback;
 
     private void Awake()
     {
@@ -764,12 +763,14 @@ public class GameController : Singleton<GameController>
     }
 
     /// <summary>
-    /// The flag is read on every PlaySoundEffect call, so new effects obey it immediately. Sounds
+    /// The flag is read on every PlaySoundEffect call, so new effects obey it immediately; the
+    /// levels are set anew from the flags, so effects are heard again once SFX is back on. Sounds
     /// on the bus need RefreshSound.
     /// </summary>
     public void SfxButton()
     {
         playerDataVO.isSFXOff = !playerDataVO.isSFXOff;
+        SetVolume(true);
         RefreshSettingUI();
 
         if (playerController != null)
@@ -904,28 +905,25 @@ public class GameController : Singleton<GameController>
 
     #region DO PROCESS
     /// <summary>
-    /// There is only one pending callback. If a second call comes before the first fires, both
-    /// coroutines invoke the newer callback.
+    /// Each call keeps its own callback, so calls that overlap each run theirs.
     /// </summary>
     public void DoProcess(System.Action callback)
     {
-        processCallback = callback;
-        StartCoroutine(Process());
+        StartCoroutine(Process(callback));
     }
 
     public void DoProcess(System.Action callback, float timer)
     {
-        processCallback = callback;
-        StartCoroutine(Process(timer));
+        StartCoroutine(Process(callback, timer));
     }
 
-    IEnumerator Process()
+    IEnumerator Process(System.Action processCallback)
     {
         yield return new WaitForSeconds(1);
         processCallback();
     }
 
-    IEnumerator Process(float timer)
+    IEnumerator Process(System.Action processCallback, float timer)
     {
         yield return new WaitForSeconds(timer);
         processCallback();
