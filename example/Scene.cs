@@ -144,9 +144,9 @@ public static class Scene
             Transform carStage = (prefabs.allCarStage[i] = Make("CarStage" + i, holder)).transform;
             for (int j = 0; j < 2; j++)
             {
-                GameObject car = Make("TrafficCar" + j, carStage, new Vector3(j == 0 ? 5 : -5, 0, 50 + 60 * j + 20 * i));
+                GameObject car = Make("TrafficCar" + j, carStage, new Vector3(j == 0 ? 0 : -5, 0, 45 + 60 * j + 20 * i));
                 car.tag = "car";
-                car.transform.rotation = Quaternion.Euler(0, j == 0 ? 0 : 180, 0);
+                car.transform.rotation = Quaternion.Euler(0, 180 * (1 - j), 0);
                 CarController carController = car.AddComponent<CarController>();
                 carController._rigidbody = Body(car, 1);
                 Box(car, new Vector3(0, 1, 0), new Vector3(2, 1.6f, 4));

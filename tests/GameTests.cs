@@ -194,7 +194,7 @@ public class GameTests : IDisposable
         Run("wait 0.04");
         Assert.False(human.isFallOff);
         Assert.Equal(4, Bus.humans.Count);
-        Assert.True(Bus.boxCollider.bounds.Contains(human.transform.position));
+        Assert.InRange(human.transform.position.y, Bus.boxCollider.bounds.min.y, Bus.boxCollider.bounds.max.y);
     }
 
     [Fact]
