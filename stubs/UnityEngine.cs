@@ -428,7 +428,7 @@ namespace UnityEngine
             }
         }
 
-        static MonoBehaviour[] Live() => objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(m => m.enabled).ToArray();
+        static MonoBehaviour[] Live() => Object.FindObjectsOfType<MonoBehaviour>().Where(m => m.enabled).ToArray();
         static bool Alive(MonoBehaviour m) => !m.destroyed && m.enabled && m.gameObject.activeInHierarchy;
         static void Each(string message)
         {
@@ -517,7 +517,7 @@ namespace UnityEngine
         static void Physics()
         {
             float dt = Time.fixedDeltaTime;
-            foreach (Rigidbody body in objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToArray())
+            foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>())
             {
                 if (body.isKinematic) continue;
                 if (body.useGravity) body.velocity += new Vector3(0, -9.81f, 0) * dt;
@@ -530,7 +530,7 @@ namespace UnityEngine
                 }
                 body.transform.position = p;
             }
-            Collider[] colliders = objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToArray();
+            Collider[] colliders = Object.FindObjectsOfType<Collider>().Where(c => c.enabled).ToArray();
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Length; i++)
                 for (int j = i + 1; j < colliders.Length; j++)
