@@ -243,8 +243,9 @@ public static class Scene
         gc.mainMenuCameraRef = new[] { Make("MenuView0", null, new Vector3(10, 8, -10)).transform, Make("MenuView1", null, new Vector3(-10, 8, 40)).transform };
 
         // The road.
-        Make("Ground", null).tag = "ground";
-        Box(GameObject.Find("Ground"), new Vector3(0, -0.5f, 0), new Vector3(2000, 1, 2000));
+        GameObject ground = Make("Ground", null);
+        ground.tag = "ground";
+        Box(ground, new Vector3(0, -0.5f, 0), new Vector3(2000, 1, 2000));
         gc.startPos = Make("StartPos", null).transform;
         gc.carGroupHere = Make("CarGroup", null).transform;
         gc.spawnerControllers = new SpawnerController[2];

@@ -428,7 +428,7 @@ namespace UnityEngine
             }
         }
 
-        static MonoBehaviour[] Live() => Object.FindObjectsOfType<MonoBehaviour>().Where(m => m.enabled).ToArray();
+        static MonoBehaviour[] Live() => Object.FindObjectsOfType<MonoBehaviour>();
         static bool Alive(MonoBehaviour m) => !m.destroyed && m.enabled && m.gameObject.activeInHierarchy;
         static void Each(string message)
         {
