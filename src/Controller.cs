@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public class Controller : Singleton<Controller>
 {
     public bool isForwardKeyPress, isLeftKeyPress, isBackwardKeyPress, isRightKeyPress;
-    IEnumerator carAccCorotine;
+    IEnumerator carAccCoroutine;
     void Update()
     {
         if (!Singleton<GameController>.Instance.IsPlaying()) return;
@@ -19,9 +19,9 @@ public class Controller : Singleton<Controller>
             isForwardKeyPress = true;
             // Stopping the old coroutine first keeps repeated W presses from stacking acceleration
             // sounds.
-            if(carAccCorotine != null) StopCoroutine(carAccCorotine);
-            carAccCorotine = CarAcc();
-            StartCoroutine(carAccCorotine);
+            if(carAccCoroutine != null) StopCoroutine(carAccCoroutine);
+            carAccCoroutine = CarAcc();
+            StartCoroutine(carAccCoroutine);
         }
         if (Input.GetKeyUp(KeyCode.W)) isForwardKeyPress = false;
 
