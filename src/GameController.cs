@@ -116,9 +116,9 @@ public class GameController : Singleton<GameController>
         RefreshMap();
         ShowLoading(true);
         // RefreshCar runs one second after the loading overlay appears, through DoProcess.
-        DoProcess(LoadCallback2);
+        DoProcess(RefreshCarCallback);
     }
-    void LoadCallback2()
+    void RefreshCarCallback()
     {
         RefreshCar();
         ShowLoading(false);
@@ -192,14 +192,14 @@ public class GameController : Singleton<GameController>
         {
             if (backController.Count > 0)
             {
-                BackController[] lis = FindObjectsOfType(typeof(BackController)) as BackController[];
-                if (lis.Length > 0)
+                BackController[] activeBackControllers = FindObjectsOfType(typeof(BackController)) as BackController[];
+                if (activeBackControllers.Length > 0)
                 {
-                    for (int i = 0; i < lis.Length; i++)
+                    for (int i = 0; i < activeBackControllers.Length; i++)
                     {
-                        if (lis[i] == backController[backController.Count - 1])
+                        if (activeBackControllers[i] == backController[backController.Count - 1])
                         {
-                            lis[i].GetComponent<Button>().onClick.Invoke();
+                            activeBackControllers[i].GetComponent<Button>().onClick.Invoke();
                             break;
                         }
                     }
@@ -378,7 +378,7 @@ public class GameController : Singleton<GameController>
         mSCameraController.RefreshStart();
         previewCamera.SetActive(true);
 
-        //Preivew map setIndex
+        // The preview camera's animation is chosen by the map index.
         previewCamera.GetComponent<Animator>().SetInteger("key", playerDataVO.currentMap - 10000);
 
 
@@ -410,8 +410,8 @@ public class GameController : Singleton<GameController>
         for (int i = 0; i < triggerControllers.Length; i++)
             triggerControllers[i].hint.SetActive(false);
 
-        int sw = UnityEngine.Random.Range(0, triggerControllers.Length);
-        triggerControllers[sw].hint.SetActive(true);
+        int destination = UnityEngine.Random.Range(0, triggerControllers.Length);
+        triggerControllers[destination].hint.SetActive(true);
         groupDestinationChangeGameObject.SetActive(true);
     }
 
@@ -843,9 +843,9 @@ public class GameController : Singleton<GameController>
     /// </summary>
     public Color HexColorToColor(string hexColor)
     {
-        Color mColor;
-        ColorUtility.TryParseHtmlString(hexColor, out mColor);
-        return mColor;
+        Color color;
+        ColorUtility.TryParseHtmlString(hexColor, out color);
+        return color;
     }
 
     /// <summary>
