@@ -177,7 +177,7 @@ public class GameController : Singleton<GameController>
                 playerDataVO.gold += score;
                 timer = 0;
                 score = 0;
-                CarController[] cars = FindObjectsOfType(typeof(CarController)) as CarController[];
+                CarController[] cars = FindObjectsOfType<CarController>();
                 foreach (CarController car in cars) car.Break();
                 playCanvas.SetActive(false);
                 gameOverCanvas.SetActive(true);
@@ -192,7 +192,7 @@ public class GameController : Singleton<GameController>
         {
             if (backController.Count > 0)
             {
-                BackController[] activeBackControllers = FindObjectsOfType(typeof(BackController)) as BackController[];
+                BackController[] activeBackControllers = FindObjectsOfType<BackController>();
                 if (activeBackControllers.Length > 0)
                 {
                     for (int i = 0; i < activeBackControllers.Length; i++)
@@ -436,7 +436,7 @@ public class GameController : Singleton<GameController>
         controller.ResetVariable();
         timer = 0;
         score = 0;
-        CarController[] cars = FindObjectsOfType(typeof(CarController)) as CarController[];
+        CarController[] cars = FindObjectsOfType<CarController>();
         foreach (CarController car in cars) car.Break();
         playCanvas.SetActive(false);
         playerGoldGameObject.SetActive(true);
