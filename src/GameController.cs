@@ -547,8 +547,8 @@ public class GameController : Singleton<GameController>
 
         if (audioClip != null)
         {
-            GameObject gameObject = Instantiate(prefabController.audioPrefab, transform);
-            gameObject.GetComponent<AudioSource>().clip = audioClip;
+            GameObject audioObject = Instantiate(prefabController.audioPrefab, transform);
+            audioObject.GetComponent<AudioSource>().clip = audioClip;
             // These are per-clip multipliers on the base sfxVolume of 0.3 × the slider value. For
             // example, at slider 1, Door gives 1.5, but the AudioSource keeps volume within 0 to
             // 1.
@@ -587,9 +587,9 @@ public class GameController : Singleton<GameController>
                 volume *= 2f;
             else if (name == "TurboMax")
                 volume /= 3f;
-            gameObject.GetComponent<AudioSource>().volume = volume;
-            gameObject.GetComponent<AudioSource>().Play();
-            Destroy(gameObject, gameObject.GetComponent<AudioSource>().clip.length + 1);
+            audioObject.GetComponent<AudioSource>().volume = volume;
+            audioObject.GetComponent<AudioSource>().Play();
+            Destroy(audioObject, audioObject.GetComponent<AudioSource>().clip.length + 1);
         }
     }
 
@@ -615,8 +615,8 @@ public class GameController : Singleton<GameController>
 
         if (audioClip != null)
         {
-            GameObject gameObject = Instantiate(prefabController.audioPrefab, transform);
-            gameObject.GetComponent<AudioSource>().clip = audioClip;
+            GameObject audioObject = Instantiate(prefabController.audioPrefab, transform);
+            audioObject.GetComponent<AudioSource>().clip = audioClip;
             float volume = sfxVolume;
             if (name == "CarHit")
                 volume /= 3;
@@ -652,9 +652,9 @@ public class GameController : Singleton<GameController>
                 volume *= 2f;
             else if (name == "TurboMax")
                 volume /= 3f;
-            gameObject.GetComponent<AudioSource>().volume = volume;
-            gameObject.GetComponent<AudioController>().DelayPlay(startDelay);
-            Destroy(gameObject, gameObject.GetComponent<AudioSource>().clip.length + 1 + startDelay);
+            audioObject.GetComponent<AudioSource>().volume = volume;
+            audioObject.GetComponent<AudioController>().DelayPlay(startDelay);
+            Destroy(audioObject, audioObject.GetComponent<AudioSource>().clip.length + 1 + startDelay);
         }
     }
 
