@@ -43,13 +43,13 @@ public class ConfirmController : Singleton<ConfirmController>
         texts[1].text = desc;
         gameObject.SetActive(true);
     }
-    public void DoShowConfirm(string title, string desc, System.Action callback, System.Action callback2)
+    public void DoShowConfirm(string title, string desc, System.Action callback, System.Action cancel)
     {
         Singleton<GameController>.Instance.PlaySoundEffect("PopUpShow");
         DoSetConfirmInteractable(true);
         ResetCallback();
         confirmCallback = callback;
-        cancelCallback = callback2;
+        cancelCallback = cancel;
         texts[0].text = title;
         texts[1].text = desc;
         gameObject.SetActive(true);
