@@ -22,10 +22,10 @@ public class HumanController : MonoBehaviour
         }
     }
 
-    public void CatchTheBus(Vector3 t)
+    public void CatchTheBus(Vector3 position)
     {
         isSeat = true;
-        transform.position = t;
+        transform.position = position;
         GetComponent<Rigidbody>().velocity = Vector3.zero;
         GetComponent<Rigidbody>().isKinematic = false;
         GetComponent<Collider>().enabled = true;
@@ -35,10 +35,10 @@ public class HumanController : MonoBehaviour
     /// The int Random.Range excludes maxGold, so gold falls in minGold..maxGold-1. The object is
     /// destroyed 4 s later. In mode 1 each drop adds one second to the clock.
     /// </summary>
-    public void LeaveTheBus(Vector3 t)
+    public void LeaveTheBus(Vector3 position)
     {
         GameController.Instance.playerDataVO.peopleSend++;
-        transform.position = t;
+        transform.position = position;
         GetComponent<Rigidbody>().velocity = Vector3.zero;
         GetComponent<Rigidbody>().mass = 0;
         isFallOff = true;
@@ -71,8 +71,7 @@ public class HumanController : MonoBehaviour
 
         if (GameController.Instance.playerController != null && GameController.Instance.playerController.isHumanMagnetic)
         {
-            Vector3 goldPos = GameController.RandomPointInBounds(GameController.Instance.playerController.boxCollider.bounds);
-            transform.position = goldPos;
+            transform.position = GameController.RandomPointInBounds(GameController.Instance.playerController.boxCollider.bounds);
             GetComponent<Rigidbody>().velocity = Vector3.zero;
             return;
         }
