@@ -188,8 +188,8 @@ public class ObjectController : MonoBehaviour
     }
     public void RefreshAll()
     {
-        ObjectController[] objectControllers2 = FindObjectsOfType<ObjectController>();
-        foreach (ObjectController o in objectControllers2)
+        ObjectController[] objectControllers = FindObjectsOfType<ObjectController>();
+        foreach (ObjectController o in objectControllers)
         {
             o.Refresh();
         }
